@@ -10,9 +10,8 @@ using Rhino.Resources;
 using Rhino.UI;
 using ValidationClient.UI.Models;
 using ValidationClient.UI.ViewModels;
-using LicenseType = Rhino.PlugIns.LicenseType;
 using ValidateResult = Rhino.PlugIns.ValidateResult;
-using McNeel.Network;
+using TelteRa.Network;
 
 namespace ValidationClient.ViewModels
 {

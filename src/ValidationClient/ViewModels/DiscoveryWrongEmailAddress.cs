@@ -4,6 +4,7 @@ using Eto.Forms;
 using Rhino.UI;
 using Rhino.Resources;
 using Rhino.Resources.Assets;
+using Fonts = Rhino.UI.Fonts;
 
 using ValidationClient.UI.Models;
 using ValidationClient.UI.ViewModels;

@@ -14,7 +14,6 @@ using Newtonsoft.Json.Linq;
 using Rhino.PlugIns;
 using Rhino.Runtime;
 using Rhino.UI;
-using Rhino.UI.Controls;
 using ValidationClient.UI.Models;
 using ValidationClient.Web;
 using ZooCommon;

@@ -44,7 +44,7 @@ namespace ValidationClient.UI.ViewModels
     }
     public override bool OnBackButtonClicked()
     {
-      Controller.Push(new ConnectToServer(UiModel));
+      Controller.Push(new ValidateWithServer(UiModel));
       return true;
     }
 

@@ -28,7 +28,7 @@ namespace ValidationClient.UI.ViewModels
     public override bool OnNextButtonClicked()
     {
       // Returns false because this step pushes the next page itself.
-      Controller.Push(new ConnectToServer(UiModel));
+      Controller.Push(new ValidateWithServer(UiModel));
       return false;
     }
   }

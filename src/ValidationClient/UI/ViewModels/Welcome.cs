@@ -1,7 +1,6 @@
 using System;
 using Eto.Forms;
 using Rhino.UI;
-using Rhino.UI.Controls;
 using ValidationClient.UI.Models;
 using ValidationClient.Web;
 using ZooCommon;

@@ -1,0 +1,8 @@
+namespace ZooCommon
+{
+  public enum LicenseNodeType
+  {
+    Standalone,
+    CloudZoo,
+  }
+}

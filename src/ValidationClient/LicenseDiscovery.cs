@@ -76,7 +76,7 @@ namespace ValidationClient
       {
         using (var client = Proxy.CreateHttpClient())
         {
-          client.Timeout = TimeSpan.FromSeconds(30);
+          client.Timeout = TimeSpan.FromSeconds(10);
           client.DefaultRequestHeaders.Add("x-response-format", "application/json");
           var content = new StringContent(Http.DictionaryToHttpPost(data), Encoding.UTF8, "application/x-www-form-urlencoded");
           Util.Log("Posting to {0}", url);

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
+using Eto.Forms;
 
 namespace Eto.GtkSharp
 {
@@ -25,14 +26,17 @@ namespace Eto.GtkSharp
   }
 
   /// <summary>
-  /// A handler that keeps what is set on it. Visible and Enabled read true until set; Invoke and
-  /// AsyncInvoke run their action on the screen's thread; ShowModal and Close drive the screen.
+  /// A handler that keeps what is set on it. Visible and Enabled read true until set; a new size
+  /// raises SizeChanged; Invoke and AsyncInvoke run their action on the screen's thread;
+  /// ShowModal raises Shown and runs the screen; Close ends it and raises Closed.
   /// </summary>
   public class HandlerProxy : DispatchProxy
   {
     readonly Dictionary<string, object> values = new Dictionary<string, object>();
 
     internal object Widget => Get("Widget");
+
+    Control.ICallback ControlCallback => (Control.ICallback)((ICallbackSource)Widget).Callback;
 
     internal object Get(string name) => values.TryGetValue(name, out var value) ? value : null;
 
@@ -41,7 +45,10 @@ namespace Eto.GtkSharp
       var name = method.Name;
       if (name.StartsWith("set_") && args.Length == 1)
       {
+        var changed = !Equals(Get(name.Substring(4)), args[0]);
         values[name.Substring(4)] = args[0];
+        if (changed && Widget is Control && (name == "set_Size" || name == "set_ClientSize"))
+          ControlCallback.OnSizeChanged((Control)Widget, EventArgs.Empty);
         return null;
       }
       if (name.StartsWith("get_") && args.Length == 0)
@@ -60,13 +67,13 @@ namespace Eto.GtkSharp
           ConsoleScreen.Invoke((Action)args[0], wait: false);
           return null;
         case "ShowModal":
-          new ConsoleScreen(this).Run();
-          return null;
         case "ShowModalAsync":
+          ControlCallback.OnShown((Control)Widget, EventArgs.Empty);
           new ConsoleScreen(this).Run();
-          return Task.CompletedTask;
+          return name == "ShowModal" ? null : Task.CompletedTask;
         case "Close":
           values["Closed"] = true;
+          ((Window.ICallback)((ICallbackSource)Widget).Callback).OnClosed((Window)Widget, EventArgs.Empty);
           return null;
       }
       var type = method.ReturnType;

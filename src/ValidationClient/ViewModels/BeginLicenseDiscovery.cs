@@ -26,8 +26,6 @@ namespace ValidationClient.ViewModels
 
         public override Control GetMainContent()
         {
-            emailBox = new TextBox { Text = Registration.EmailAddress };
-            confirmBox = new TextBox { Text = Registration.ConfirmEmailAddress };
             messageLabel = new Label { TextColor = Colors.Red, Wrap = WrapMode.Word };
             eulaCheckBox = AgreesToEula ? null : new CheckBox { Text = Localization.LocalizeString("I agree to the license agreement", 731) };
             return new TableLayout
@@ -37,9 +35,7 @@ namespace ValidationClient.ViewModels
                 {
                     new Label { Text = Text, Wrap = WrapMode.Word },
                     messageLabel,
-                    new TableLayout(
-                        new TableRow(new Label { Text = Localization.LocalizeString("Email:", 713) }, emailBox),
-                        new TableRow(new Label { Text = Localization.LocalizeString("Confirm email:", 714) }, confirmBox)) { Spacing = new Size(8, 8) },
+                    CreateEmailLayout(out emailBox, out confirmBox),
                     eulaCheckBox,
                     null
                 }

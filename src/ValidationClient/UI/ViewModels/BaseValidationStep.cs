@@ -52,6 +52,18 @@ namespace ValidationClient.UI.ViewModels
       return new Label { Text = Text, Wrap = WrapMode.Word };
     }
 
+    /// <summary>
+    /// Text boxes for the email address and its confirmation, filled from the registration.
+    /// </summary>
+    protected Control CreateEmailLayout(out TextBox emailBox, out TextBox confirmBox)
+    {
+      emailBox = new TextBox { Text = Registration.EmailAddress };
+      confirmBox = new TextBox { Text = Registration.ConfirmEmailAddress };
+      return new TableLayout(
+        new TableRow(new Label { Text = Localization.LocalizeString("Email:", 713) }, emailBox),
+        new TableRow(new Label { Text = Localization.LocalizeString("Confirm email:", 714) }, confirmBox)) { Spacing = new Eto.Drawing.Size(8, 8) };
+    }
+
     public virtual Control GetHelpContent()
     {
       return new Label { Text = string.Format(Localization.LocalizeString("Need help? Contact support at {0}", 702), ErrorStep.DefaultSupportContact) };

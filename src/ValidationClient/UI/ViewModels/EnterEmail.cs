@@ -25,8 +25,6 @@ namespace ValidationClient.UI.ViewModels
 
     public override Control GetMainContent()
     {
-      emailBox = new TextBox { Text = Registration.EmailAddress };
-      confirmBox = new TextBox { Text = Registration.ConfirmEmailAddress };
       messageLabel = new Label { Text = UiModel.InitialErrorMessage, TextColor = Colors.Red, Wrap = WrapMode.Word };
       return new TableLayout
       {
@@ -35,9 +33,7 @@ namespace ValidationClient.UI.ViewModels
         {
           new Label { Text = Text, Wrap = WrapMode.Word },
           messageLabel,
-          new TableLayout(
-            new TableRow(new Label { Text = Localization.LocalizeString("Email:", 713) }, emailBox),
-            new TableRow(new Label { Text = Localization.LocalizeString("Confirm email:", 714) }, confirmBox)) { Spacing = new Size(8, 8) },
+          CreateEmailLayout(out emailBox, out confirmBox),
           null
         }
       };

@@ -1,5 +1,10 @@
 using System;
+using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Text;
 using System.Threading.Tasks;
 using Rhino.PlugIns;
 using ValidationClient.UI.ViewModels;
@@ -99,13 +104,49 @@ namespace ValidationClient.Tests
         Assert.Equal(setup, model.ErrorMessage);
     }
 
-    [Fact]
-    public async Task WithNoServerItFindsNoConnectionAtAll()
+    /// <summary>
+    /// A proxy of the test's own that answers plain requests and refuses tunnels, as if the
+    /// Internet answered and the license server did not.
+    /// </summary>
+    static IWebProxy InternetOnlyProxy()
+    {
+      var listener = new TcpListener(IPAddress.Loopback, 0);
+      listener.Start();
+      Task.Run(async () =>
+      {
+        while (true)
+        {
+          using var client = await listener.AcceptTcpClientAsync();
+          var stream = client.GetStream();
+          var request = new StreamReader(stream).ReadLine();
+          var answer = request.StartsWith("CONNECT") ? "502 Bad Gateway" : "200 OK";
+          stream.Write(Encoding.ASCII.GetBytes($"HTTP/1.1 {answer}\r\nContent-Length: 0\r\n\r\n"));
+        }
+      });
+      return new WebProxy("http://" + listener.LocalEndpoint, true);
+    }
+
+    [Theory]
+    [InlineData(false, "ServerNotFoundStep")]
+    [InlineData(true, "ValidationServerDown")]
+    public async Task WithNoLicenseServerItTellsWhetherTheInternetAnswers(bool internet, string screen)
     {
       var wizard = new Wizard($"http://127.0.0.1:{TestSetup.FreePort()}");
       wizard.Model.Registration.EmailAddress = wizard.Model.Registration.ConfirmEmailAddress = "me@example.com";
-      wizard.Dialog.Push(new DiscoveryValidateLicense(wizard.Model, true));
-      await wizard.WaitFor<ServerNotFoundStep>();
+      var systemProxy = HttpClient.DefaultProxy;
+      if (internet)
+        HttpClient.DefaultProxy = InternetOnlyProxy();
+      try
+      {
+        wizard.Dialog.Push(new DiscoveryValidateLicense(wizard.Model, true));
+        for (var waited = 0; waited < 20000 && wizard.Dialog.Current is DiscoveryValidateLicense; waited += 20)
+          await Task.Delay(20);
+      }
+      finally
+      {
+        HttpClient.DefaultProxy = systemProxy;
+      }
+      Assert.Equal(screen, wizard.Dialog.Current.GetType().Name);
     }
   }
 }

@@ -38,6 +38,19 @@ namespace ValidationClient.Tests
       Assert.Equal(ValidationStatus.PRCERR_SRL_UPGDDLG_CDKEY_NOT_VALID, wizard.Model.ExitCode);
     }
 
+    [Fact]
+    public void WelcomeSaysWhetherValidationIsNeededAndHowLongIsLeft()
+    {
+      var wizard = new Wizard(server.Url, "key=");
+      Assert.Contains("Your license is already validated.", wizard.Texts);
+      Assert.DoesNotContain("Next >", wizard.Texts);
+
+      wizard = new Wizard(server.Url);
+      wizard.Model.License.Data.OnlineValidationRequiredBefore = DateTime.UtcNow.AddHours(20);
+      wizard.Dialog.Push(new Welcome(wizard.Model));
+      Assert.Contains("Your license validation grace period has expired.\r\n\r\nDemo Product requires a valid license to run.", wizard.Texts);
+    }
+
     static ValidateResult Accept(string key, string code, DateTime installed, bool network, out LicenseData data)
     {
       data = new LicenseData();

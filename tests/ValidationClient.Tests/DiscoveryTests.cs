@@ -26,9 +26,9 @@ namespace ValidationClient.Tests
     public async Task DiscoveringWithAnAddressTheServerDoesNotKnowOffersAnotherAddress()
     {
       var wizard = new Wizard(server.Url, "/discover");
-      wizard.Model.Registration.EmailAddress = wizard.Model.Registration.ConfirmEmailAddress = null;
       var begin = await wizard.WaitFor<BeginLicenseDiscovery>();
       wizard.Type(1, "me@example.com");
+      wizard.Type(2, "");
       wizard.Click("Next >");
       Assert.Same(begin, wizard.Dialog.Current);
       wizard.Click("I agree to the license agreement");

@@ -1,3 +1,4 @@
+using System;
 using Eto.Forms;
 
 namespace ValidationClient.Views
@@ -10,6 +11,13 @@ namespace ValidationClient.Views
     public void AddItem(Control item)
     {
       Rows.Add(new TableRow(new Label { Text = "\u2022" }, new TableCell(item, true)));
+    }
+
+    public void AddButton(string text, EventHandler<EventArgs> click)
+    {
+      var button = new Button { Text = text };
+      button.Click += click;
+      AddItem(button);
     }
   }
 }

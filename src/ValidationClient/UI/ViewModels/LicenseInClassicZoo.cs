@@ -20,9 +20,7 @@ namespace ValidationClient.UI.ViewModels
     {
       var bullets = CreateBulletListLayout();
       bullets.AddItem(new Label { Text = Localization.LocalizeString("Ask your Zoo administrator to remove the license from the Zoo, then go back to try again.", 718) });
-      var login = new Button { Text = Localization.LocalizeString("Log in to use a Cloud Zoo license", 719) };
-      login.Click += OnLoginButtonClicked;
-      bullets.AddItem(login);
+      bullets.AddButton(Localization.LocalizeString("Log in to use a Cloud Zoo license", 719), OnLoginButtonClicked);
       return new TableLayout(
         new Label { Text = string.Format(Localization.LocalizeString("This license is in use by the Zoo server {0}.", 720), ExistingServerName), Wrap = WrapMode.Word },
         bullets,

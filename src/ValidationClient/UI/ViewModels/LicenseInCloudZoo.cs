@@ -17,12 +17,8 @@ namespace ValidationClient.UI.ViewModels
     public override Control GetMainContent()
     {
       var bullets = CreateBulletListLayout();
-      var login = new Button { Text = Localization.LocalizeString("Log in to use it", 721) };
-      login.Click += OnLoginButtonClicked;
-      bullets.AddItem(login);
-      var someoneElse = new Button { Text = Localization.LocalizeString("Log in as someone else", 722) };
-      someoneElse.Click += OnLoginAsSomeoneElseClicked;
-      bullets.AddItem(someoneElse);
+      bullets.AddButton(Localization.LocalizeString("Log in to use it", 721), OnLoginButtonClicked);
+      bullets.AddButton(Localization.LocalizeString("Log in as someone else", 722), OnLoginAsSomeoneElseClicked);
       return new TableLayout(
         new Label { Text = string.Format(Localization.LocalizeString("This license is in a Cloud Zoo account ({0}).", 723), ErrorResponse.existing_device_name), Wrap = WrapMode.Word },
         new Label { Text = ErrorResponse.description, Wrap = WrapMode.Word },

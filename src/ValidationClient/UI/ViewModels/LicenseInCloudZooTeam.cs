@@ -18,9 +18,7 @@ namespace ValidationClient.UI.ViewModels
     {
       var bullets = CreateBulletListLayout();
       bullets.AddItem(new Label { Text = Localization.LocalizeString("Ask the team's administrator to remove the license from the team, then go back to try again.", 724) });
-      var login = new Button { Text = Localization.LocalizeString("Log in as a member of the team", 725) };
-      login.Click += OnLoginAsSomeoneElseClicked;
-      bullets.AddItem(login);
+      bullets.AddButton(Localization.LocalizeString("Log in as a member of the team", 725), OnLoginAsSomeoneElseClicked);
       return new TableLayout(
         new Label { Text = string.Format(Localization.LocalizeString("This license belongs to the Cloud Zoo team {0}.", 726), ErrorResponse.existing_device_name), Wrap = WrapMode.Word },
         new Label { Text = ErrorResponse.description, Wrap = WrapMode.Word },

@@ -20,9 +20,7 @@ namespace ValidationClient.UI.ViewModels
     {
       var bullets = CreateBulletListLayout();
       bullets.AddItem(new Label { Text = Localization.LocalizeString("Remove the license from that computer, then go back to try again.", 727) });
-      var login = new Button { Text = Localization.LocalizeString("Log in to use a Cloud Zoo license", 719) };
-      login.Click += OnLoginButtonClicked;
-      bullets.AddItem(login);
+      bullets.AddButton(Localization.LocalizeString("Log in to use a Cloud Zoo license", 719), OnLoginButtonClicked);
       return new TableLayout(
         new Label { Text = string.Format(Localization.LocalizeString("This license is in use on {0}.", 728), ExistingDeviceName), Wrap = WrapMode.Word },
         new Label { Text = ErrorResponse.description, Wrap = WrapMode.Word },

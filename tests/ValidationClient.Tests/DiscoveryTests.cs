@@ -23,7 +23,7 @@ namespace ValidationClient.Tests
     }
 
     [Fact]
-    public async Task DiscoveringWithAnAddressTheServerDoesNotKnowOffersAnotherAddress()
+    public Task DiscoveringWithAnAddressTheServerDoesNotKnowOffersAnotherAddress() => UiThread.Run(async () =>
     {
       var wizard = new Wizard(server.Url, "/discover");
       var begin = await wizard.WaitFor<BeginLicenseDiscovery>();
@@ -47,7 +47,7 @@ namespace ValidationClient.Tests
       await wizard.WaitFor<DiscoveryWrongEmailAddress>();
       wizard.Click("Forgot validation email...");
       await wizard.WaitFor<DiscoveryForgotEmail>();
-    }
+    });
 
     static ValidateResult NotExpired(string key, string code, DateTime installed, bool network, out LicenseData data)
     {
@@ -80,7 +80,7 @@ namespace ValidationClient.Tests
     [InlineData("{'success':true,'data':{'status':123}}", "DiscoveryError", "Unhandled Status Code: 123")]
     [InlineData("", "DiscoveryError")]
     [InlineData("slow", "ServerNotFoundStep", "TIMEOUT")]
-    public async Task EachDiscoveryStatusReachesItsScreen(string answer, string screen, string setup = "")
+    public Task EachDiscoveryStatusReachesItsScreen(string answer, string screen, string setup = "") => UiThread.Run(async () =>
     {
       using var responder = new Responder();
       responder.Answers["/license/discovery/user"] = "{'email':'me@example.com'}";
@@ -102,7 +102,7 @@ namespace ValidationClient.Tests
       Assert.Contains("license_key=ABC-123", responder.Requests.Last());
       if (screen == "DiscoveryError" || screen == "ServerNotFoundStep")
         Assert.Equal(setup, model.ErrorMessage);
-    }
+    });
 
     /// <summary>
     /// A proxy of the test's own that answers plain requests and refuses tunnels, as if the
@@ -129,7 +129,7 @@ namespace ValidationClient.Tests
     [Theory]
     [InlineData(false, "ServerNotFoundStep")]
     [InlineData(true, "ValidationServerDown")]
-    public async Task WithNoLicenseServerItTellsWhetherTheInternetAnswers(bool internet, string screen)
+    public Task WithNoLicenseServerItTellsWhetherTheInternetAnswers(bool internet, string screen) => UiThread.Run(async () =>
     {
       var wizard = new Wizard($"http://127.0.0.1:{TestSetup.FreePort()}");
       wizard.Model.Registration.EmailAddress = wizard.Model.Registration.ConfirmEmailAddress = "me@example.com";
@@ -147,6 +147,6 @@ namespace ValidationClient.Tests
         HttpClient.DefaultProxy = systemProxy;
       }
       Assert.Equal(screen, wizard.Dialog.Current.GetType().Name);
-    }
+    });
   }
 }

@@ -8,6 +8,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Runtime.CompilerServices;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 using Eto.Forms;
 using ValidationClient.UI.Models;
@@ -41,6 +42,43 @@ namespace ValidationClient.Tests
       var port = ((IPEndPoint)listener.LocalEndpoint).Port;
       listener.Stop();
       return port;
+    }
+  }
+
+  /// <summary>
+  /// The UI thread, as the console screen gives it to the program: the wizard tests run on it, and
+  /// so does every continuation that their steps post, one at a time, so that a step is shown whole
+  /// before a test reads or clicks it. What a step throws there fails the test that runs.
+  /// </summary>
+  sealed class UiThread : SynchronizationContext
+  {
+    static readonly BlockingCollection<Action> queue = new BlockingCollection<Action>();
+    static TaskCompletionSource running = new TaskCompletionSource();
+
+    static UiThread()
+    {
+      new Thread(() =>
+      {
+        SetSynchronizationContext(new UiThread());
+        foreach (var action in queue.GetConsumingEnumerable())
+        {
+          try { action(); }
+          catch (Exception e) { running.TrySetException(e); }
+        }
+      }) { IsBackground = true }.Start();
+    }
+
+    public override void Post(SendOrPostCallback d, object state) => queue.Add(() => d(state));
+
+    public static Task Run(Func<Task> test)
+    {
+      var done = running = new TaskCompletionSource();
+      queue.Add(async () =>
+      {
+        await test();
+        done.TrySetResult();
+      });
+      return done.Task;
     }
   }
 

@@ -18,7 +18,7 @@ namespace ValidationClient.Tests
     }
 
     [Fact]
-    public async Task ValidatingAgainstTheLicenseServerComesBackToEnterEmailWithItsRefusal()
+    public Task ValidatingAgainstTheLicenseServerComesBackToEnterEmailWithItsRefusal() => UiThread.Run(async () =>
     {
       var wizard = new Wizard(server.Url);
       Assert.Contains("You have 5 days to validate your license.\r\n\r\nDemo Product requires a valid license to run.", wizard.Texts);
@@ -36,7 +36,7 @@ namespace ValidationClient.Tests
       await wizard.WaitFor<EnterEmail>();
       Assert.Contains("The license key ABC-123 is not valid.", wizard.Texts);
       Assert.Equal(ValidationStatus.PRCERR_SRL_UPGDDLG_CDKEY_NOT_VALID, wizard.Model.ExitCode);
-    }
+    });
 
     [Fact]
     public void WelcomeSaysWhetherValidationIsNeededAndHowLongIsLeft()
@@ -79,7 +79,7 @@ namespace ValidationClient.Tests
     [InlineData("{'success':{'validation_code':'VC-1','cluster_serial_numbers':['s1']}}", "accept", "CompleteStep", 0, "s1")]
     [InlineData("{'success':{'validation_code':'VC-1','cluster_serial_numbers':[]}}", "refuse", "ErrorStep", 1, "Refused by the plug-in")]
     [InlineData("{'success':{'validation_code':'VC-1','cluster_serial_numbers':[]}}", "", "ErrorStep", 1, "No license key check was handed in by the plug-in.")]
-    public async Task EachServerAnswerReachesItsStep(string answer, string setup, string step, int exitCode, string shown)
+    public Task EachServerAnswerReachesItsStep(string answer, string setup, string step, int exitCode, string shown) => UiThread.Run(async () =>
     {
       using var responder = new Responder();
       responder.Answers["/license/validate"] = answer;
@@ -123,10 +123,10 @@ namespace ValidationClient.Tests
           Assert.Contains(wizard.Texts, text => text.Contains(shown));
           break;
       }
-    }
+    });
 
     [Fact]
-    public async Task AFailedRequestShowsServerNotFoundWhoseButtonsRetryAndClose()
+    public Task AFailedRequestShowsServerNotFoundWhoseButtonsRetryAndClose() => UiThread.Run(async () =>
     {
       using var responder = new Responder();
       responder.Answers["/license/validate"] = "{'error':{'code':914,'description':'bad key'}}";
@@ -141,10 +141,10 @@ namespace ValidationClient.Tests
       wizard.Dialog.Push(new ValidationServerDown(wizard.Model));
       wizard.Click("Close");
       Assert.True(wizard.Closed);
-    }
+    });
 
     [Fact]
-    public async Task TheLicenseInUseScreensCloseGoBackAndLogIn()
+    public Task TheLicenseInUseScreensCloseGoBackAndLogIn() => UiThread.Run(async () =>
     {
       using var responder = new Responder();
       responder.Answers["/license/validate"] = "{'error':{'code':933,'existing_device_name':'Personal: me'}}";
@@ -170,6 +170,6 @@ namespace ValidationClient.Tests
       Assert.True(wizard.Model.SkipLoginPrompt);
       Assert.Equal(ZooCommon.LicenseNodeType.CloudZoo, wizard.Model.License.NodeType);
       Assert.Null(wizard.Model.License.Data.ProductLicense);
-    }
+    });
   }
 }

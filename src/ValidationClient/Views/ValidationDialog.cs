@@ -78,17 +78,15 @@ namespace ValidationClient.Views
     }
 
     /// <summary>
-    /// Drops the step from the history. When it was still on top, the one before it shows again;
-    /// a step that pushed another one itself stays behind that one.
+    /// Drops the step from the history and shows the one before it again.
     /// </summary>
     void Back()
     {
       var step = Current;
       if (!step.OnBackButtonClicked())
         return;
-      var top = Current;
       history.Remove(step);
-      if (top == step && Current != null)
+      if (Current != null)
         Show(Current);
     }
   }

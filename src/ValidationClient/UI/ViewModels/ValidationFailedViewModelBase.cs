@@ -44,8 +44,9 @@ namespace ValidationClient.UI.ViewModels
     }
     public override bool OnBackButtonClicked()
     {
+      // Returns false because this step pushes the next page itself.
       Controller.Push(new ValidateWithServer(UiModel));
-      return true;
+      return false;
     }
 
     protected void OnLoginButtonClicked(object sender, EventArgs e)

@@ -304,7 +304,7 @@ namespace EtoUI.Model
                 // doubled; e.g. a"b becomes a\"b.
                 string escapedEmail = (emailAddress ?? string.Empty).Replace("\\", "\\\\").Replace("\"", "\\\"");
 
-                Process p = new() { StartInfo = { FileName = "defaults", Arguments = "write com.teltera.rhinoceros.RhinoMonitor MRCrashEmailAddress \"" + escapedEmail + "\"", RedirectStandardOutput = true, UseShellExecute = false, CreateNoWindow = true } };
+                using Process p = new() { StartInfo = { FileName = "defaults", Arguments = "write com.teltera.rhinoceros.RhinoMonitor MRCrashEmailAddress \"" + escapedEmail + "\"", RedirectStandardOutput = true, UseShellExecute = false, CreateNoWindow = true } };
 
                 p.Start();
             }

@@ -47,9 +47,8 @@ namespace ValidationClient.ViewModels
             {
                 UiModel.ShowEulaAgreements = true;
                 AgreesToEula = false;
-                // Setting the count to 2 stops automatic retries until a later path resets it to
-                // 0.
-                ConnectionAttempts = 2;
+                // The corrected addresses start a new discovery, with its automatic retries.
+                ConnectionAttempts = 0;
                 Controller.Push(new BeginLicenseDiscovery(UiModel));
             }
             else

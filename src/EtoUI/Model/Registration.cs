@@ -28,9 +28,9 @@ namespace EtoUI.Model
         {
         }
 
-        public Registration(bool AutoLoad)
+        public Registration(bool autoLoad)
         {
-            if (AutoLoad)
+            if (autoLoad)
             {
                 Load();
             }
@@ -90,10 +90,9 @@ namespace EtoUI.Model
         /// </summary>
         public bool EmailAddressesMatchAndAreNotEmpty(out string errorMessage)
         {
-            MailAddress a;
             try
             {
-                a = new MailAddress(EmailAddress);
+                _ = new MailAddress(EmailAddress);
             }
             catch
             {
@@ -103,7 +102,7 @@ namespace EtoUI.Model
 
             try
             {
-                a = new MailAddress(ConfirmEmailAddress);
+                _ = new MailAddress(ConfirmEmailAddress);
             }
             catch
             {
@@ -212,16 +211,16 @@ namespace EtoUI.Model
         private static IEnumerable<int> GetSavedIntArray(string name)
         {
             var items = new List<int>();
-            string str = RhinoAppSettings.GetString(name, string.Empty);
-            if (string.IsNullOrWhiteSpace(str))
+            string saved = RhinoAppSettings.GetString(name, string.Empty);
+            if (string.IsNullOrWhiteSpace(saved))
                 return items;
             try
             {
-                string[] strArray = str.Split(',');
-                for (int index = 0; index < strArray.Length; ++index)
+                string[] parts = saved.Split(',');
+                for (int index = 0; index < parts.Length; ++index)
                 {
-                    if (int.TryParse(strArray[index], out int result))
-                        items.Add(result);
+                    if (int.TryParse(parts[index], out int id))
+                        items.Add(id);
                 }
             }
             catch

@@ -281,7 +281,7 @@ namespace ValidationClient.ViewModels
                 }
             };
 
-            var flayout = new TableLayout
+            return new TableLayout
             {
                 Spacing = new Size(8, 8),
                 Rows =
@@ -296,7 +296,6 @@ namespace ValidationClient.ViewModels
                     new TableRow(new TableCell(new ProgressBar { Indeterminate = true }, false))
                 }
             };
-            return flayout;
         }
 
         /// <summary>
@@ -307,8 +306,8 @@ namespace ValidationClient.ViewModels
         {
             try
             {
-                var m = new HttpRequestMessage(HttpMethod.Head, url);
-                HttpResponseMessage response = await client.SendAsync(m);
+                var request = new HttpRequestMessage(HttpMethod.Head, url);
+                HttpResponseMessage response = await client.SendAsync(request);
                 if (response.StatusCode == HttpStatusCode.OK)
                 {
                     return true;

@@ -45,12 +45,11 @@ namespace ValidationClient.ViewModels
                 Image = Icons.TryGet(ResourceIds.LicenseDiscovery_wrongEmailPng, new Size(64, 64))
             };
 
-            var main_message = "The email you entered doesn't match our records for the license key you entered.";
             var label = new Label
             {
                 Wrap = WrapMode.Word,
                 Font = Fonts.HeadingFont.ToEto(),
-                Text = Localization.LocalizeString(main_message, 589),
+                Text = Localization.LocalizeString("The email you entered doesn't match our records for the license key you entered.", 589),
                 VerticalAlignment = VerticalAlignment.Top
             };
 
@@ -108,7 +107,7 @@ namespace ValidationClient.ViewModels
                 }
             };
 
-            var flayout = new TableLayout
+            return new TableLayout
             {
                 Spacing = new Size(8, 8),
                 Rows =
@@ -123,7 +122,6 @@ namespace ValidationClient.ViewModels
                     }
                 }
             };
-            return flayout;
         }
     }
 }

@@ -39,17 +39,17 @@ namespace ValidationClient.UI.ViewModels
       var postData = Registration.GetPostData(UiModel);
       try
       {
-        using (var m_client = TelteRa.Network.Proxy.CreateHttpClient())
+        using (var client = TelteRa.Network.Proxy.CreateHttpClient())
         {
           // A request that runs past 60 seconds surfaces as a TaskCanceledException, which
           // HandleWebException reports as a timeout.
-          m_client.Timeout = new TimeSpan(0, 0, 60);
+          client.Timeout = new TimeSpan(0, 0, 60);
 
           Util.Log("Posting to {0}", postUrl);
           var content = new StringContent(postData, Encoding.UTF8, "application/x-www-form-urlencoded");
           // Asks the server to answer in JSON so the body can be read as a ValidationResponse.
-          m_client.DefaultRequestHeaders.Add("x-response-format", "application/json");
-          var response = await m_client.PostAsync(postUrl, content);
+          client.DefaultRequestHeaders.Add("x-response-format", "application/json");
+          var response = await client.PostAsync(postUrl, content);
           var jsonStr = await response.Content.ReadAsStringAsync();
           // An empty body pushes no step and leaves the wizard on this progress page.
           if (string.IsNullOrEmpty(jsonStr))
@@ -321,12 +321,11 @@ namespace ValidationClient.UI.ViewModels
 
     public override Control GetMainContent()
     {
-      TableLayout pagelayout = new TableLayout(
+      return new TableLayout(
         new TableRow(new Label { Text = Text, TextAlignment = TextAlignment.Center }),
         null,
         new TableRow(new ProgressBar { Indeterminate = true })
       );
-      return pagelayout;
     }
   }
 }
